@@ -109,14 +109,14 @@ namespace AD8372_031510
         {
             if (e.KeyValue == 13) // if 'Enter' pressed
             {
-                // The bar is set from the typed number before the clamps below. Values above 32
-                // end at bar -32, values below -9 end at bar 9, and int.Parse throws on text that
-                // is not a number.
-                mainform.vScrollBar2.Value = -int.Parse(mainform.textBox4.Text);
+                // The clamps decide before the bar is set: values above 32 end at bar -32, values
+                // below -9 end at bar 9, and int.Parse throws on text that is not a number.
                 if (int.Parse(mainform.textBox4.Text) > 32)
                     mainform.vScrollBar2.Value = -32;
-                if (int.Parse(mainform.textBox4.Text) < -9)
+                else if (int.Parse(mainform.textBox4.Text) < -9)
                     mainform.vScrollBar2.Value = 9;
+                else
+                    mainform.vScrollBar2.Value = -int.Parse(mainform.textBox4.Text);
 
                 write_Click(null, null);
                 read_Click(null, null);
@@ -127,11 +127,12 @@ namespace AD8372_031510
         {
             if (e.KeyValue == 13) // if 'Enter' pressed
             {
-                mainform.vScrollBar1.Value = -int.Parse(mainform.textBox3.Text);
                 if (int.Parse(mainform.textBox3.Text) > 32)
                     mainform.vScrollBar1.Value = -32;
-                if (int.Parse(mainform.textBox3.Text) < -9)
+                else if (int.Parse(mainform.textBox3.Text) < -9)
                     mainform.vScrollBar1.Value = 9;
+                else
+                    mainform.vScrollBar1.Value = -int.Parse(mainform.textBox3.Text);
 
                 write_Click(null, null);
                 read_Click(null, null);

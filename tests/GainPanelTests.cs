@@ -87,6 +87,9 @@ namespace AD8372_031510.Tests
             Type(f.textBox3, "7");
             Type(f.textBox4, "20");
             Assert.Equal(new[] { "7", "7", "-7", "20", "20", "-20" }, program.Screen());
+            Type(f.textBox3, "40");
+            Type(f.textBox4, "-20");
+            Assert.Equal(new[] { "40", "32", "-32", "-20", "-9", "9" }, program.Screen());
         }
 
         [Fact]
