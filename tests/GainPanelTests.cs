@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using AD8372_031510;
 using Xunit;
 
 namespace AD8372_031510.Tests
