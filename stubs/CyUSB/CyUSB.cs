@@ -44,7 +44,6 @@ namespace CyUSB
         internal readonly int VendorID, ProductID;
         readonly byte[] ram = new byte[0x10000];
         bool held, firmware;
-        internal bool running;
 
         internal CyFX2Device(int vid, int pid)
         {
@@ -55,11 +54,12 @@ namespace CyUSB
 
         public CyControlEndPoint ControlEndPt { get; private set; }
 
+        internal bool Running { get { return !held && firmware; } }
+
         /// <summary>1 holds the CPU in reset, 0 releases it; the firmware runs once released.</summary>
         public void Reset(int hold)
         {
             held = hold != 0;
-            running = !held && firmware;
         }
 
         /// <summary>Loads the Intel HEX file's data records into RAM while the CPU is held.</summary>
@@ -111,7 +111,7 @@ namespace CyUSB
         /// their bit 0 is set; from the device, buf gets both channels' codes.</summary>
         public bool XferData(ref byte[] buf, ref int len)
         {
-            if (!device.running || Target != CyConst.TGT_DEVICE || ReqType != CyConst.REQ_VENDOR || ReqCode != 0xDD)
+            if (!device.Running || Target != CyConst.TGT_DEVICE || ReqType != CyConst.REQ_VENDOR || ReqCode != 0xDD)
                 return false;
             if (Direction == CyConst.DIR_FROM_DEVICE)
             {
