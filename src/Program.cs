@@ -41,7 +41,7 @@ namespace AD8372_031510
 
             myusbdevicelist = new USBDeviceList(CyConst.DEVICES_CYUSB);
 
-            if (myusbdevicelist.Count == 0)
+            if (myusbdevicelist.Count == 0 || myusbdevicelist[0x456, 0xb403] == null)
             {
                 MessageBox.Show("Fabrikam USB adapter not found");
                 Application.Exit();
@@ -56,6 +56,11 @@ namespace AD8372_031510
                 mydevice.Reset(1);
                 loaded = mydevice.LoadExternalRam("AD8372.hex");
                 mydevice.Reset(0);
+                if (!loaded)
+                {
+                    MessageBox.Show("AD8372.hex could not be loaded into the adapter");
+                    return;
+                }
 
                 // Target, request type and request code 0xDD are set only once here. Every later
                 // transfer reuses them and changes only Direction, Value and Index.
@@ -107,10 +112,10 @@ namespace AD8372_031510
         }
         private static void textBox4_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            if (e.KeyValue == 13) // if 'Enter' pressed
+            if (e.KeyValue == 13 && int.TryParse(mainform.textBox4.Text, out _)) // if 'Enter' pressed on a number
             {
                 // The clamps decide before the bar is set: values above 32 end at bar -32, values
-                // below -9 end at bar 9, and int.Parse throws on text that is not a number.
+                // below -9 end at bar 9. Text that is not a number, such as "disabled", is left alone.
                 if (int.Parse(mainform.textBox4.Text) > 32)
                     mainform.vScrollBar2.Value = -32;
                 else if (int.Parse(mainform.textBox4.Text) < -9)
@@ -125,7 +130,7 @@ namespace AD8372_031510
 
         private static void textBox3_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            if (e.KeyValue == 13) // if 'Enter' pressed
+            if (e.KeyValue == 13 && int.TryParse(mainform.textBox3.Text, out _)) // if 'Enter' pressed on a number
             {
                 if (int.Parse(mainform.textBox3.Text) > 32)
                     mainform.vScrollBar1.Value = -32;

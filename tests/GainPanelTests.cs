@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -65,6 +66,17 @@ namespace AD8372_031510.Tests
         public void StartDisablesBothChannels()
         {
             Assert.Equal(new[] { "disabled", "63", "9", "disabled", "63", "9" }, program.AtStart);
+
+            // With another device alone plugged in, the program waits on its message instead of failing.
+            var start = new ProcessStartInfo("mono", "AD8372_031510.exe") { UseShellExecute = false, RedirectStandardError = true };
+            start.EnvironmentVariables["CYUSB_DEVICES"] = "04B4:8613";
+            using (var other = Process.Start(start))
+            {
+                bool ended = other.WaitForExit(5000);
+                if (!ended)
+                    other.Kill();
+                Assert.False(ended, other.StandardError.ReadToEnd());
+            }
         }
 
         [Fact]
@@ -107,6 +119,7 @@ namespace AD8372_031510.Tests
             Type(f.textBox3, "10");
             Type(f.textBox4, "20");
             OnUi(() => f.button3.PerformClick());
+            Type(f.textBox3, "disabled");
             Assert.Equal(new[] { "disabled", "63", "9", "20", "20", "-20" }, program.Screen());
             Type(f.textBox3, "10");
             OnUi(() => f.button4.PerformClick());
