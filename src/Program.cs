@@ -112,7 +112,7 @@ namespace AD8372_031510
         }
         private static void textBox4_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            if (e.KeyValue == 13 && int.TryParse(mainform.textBox4.Text, out _)) // if 'Enter' pressed on a number
+            if (e.KeyCode == Keys.Enter && int.TryParse(mainform.textBox4.Text, out _)) // if 'Enter' pressed on a number
             {
                 // The clamps decide before the bar is set: values above 32 end at bar -32, values
                 // below -9 end at bar 9. Text that is not a number, such as "disabled", is left alone.
@@ -130,7 +130,7 @@ namespace AD8372_031510
 
         private static void textBox3_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            if (e.KeyValue == 13 && int.TryParse(mainform.textBox3.Text, out _)) // if 'Enter' pressed on a number
+            if (e.KeyCode == Keys.Enter && int.TryParse(mainform.textBox3.Text, out _)) // if 'Enter' pressed on a number
             {
                 if (int.Parse(mainform.textBox3.Text) > 32)
                     mainform.vScrollBar1.Value = -32;
