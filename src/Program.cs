@@ -190,13 +190,13 @@ namespace AD8372_031510
             // and the input box changes to "disabled", which write_Click then checks.
             if (buf[0] == 63)
             {
-                mainform.textBox1.Text = string.Format("{0}", 63);
-                mainform.textBox3.Text = string.Format("{0}", "disabled");
+                mainform.textBox1.Text = "63";
+                mainform.textBox3.Text = "disabled";
             }
             if (buf[1] == 63)
             {
-                mainform.textBox2.Text = string.Format("{0}", 63);
-                mainform.textBox4.Text = string.Format("{0}", "disabled");
+                mainform.textBox2.Text = "63";
+                mainform.textBox4.Text = "disabled";
             }
         }
     }
